@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using KNmBcembBD;
 using Xunit;
 
 namespace KNmBcembBD.Tests

@@ -5,7 +5,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
-using KNmBcembBD;
 
 namespace KNmBcembBD.Tests
 {
