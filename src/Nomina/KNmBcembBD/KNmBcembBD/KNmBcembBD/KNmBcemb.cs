@@ -19,8 +19,8 @@ namespace KNmBcembBD
         object g_data_out = null;
         string g_Txterror = null;
 
-        string g_valueA = null;
-        string g_valueB = null;
+        string g_servidor = null;
+        string g_puerto = null;
                         
         public KNmBcemb()
         {
@@ -502,18 +502,18 @@ namespace KNmBcembBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IAppServerContract>(valueA, valueB).Channel;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            com = new ServiceWrapper<IAppServerContract>(pStServidor, pStPuerto).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

@@ -6,10 +6,10 @@ namespace KactusDiscovery
     {
         T g_channel;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pStServidor, string pStPuerto)
         {
             NetTcpBinding aux = new NetTcpBinding(SecurityMode.None);
-            g_channel = new ChannelFactory<T>(aux, new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/")).CreateChannel();
+            g_channel = new ChannelFactory<T>(aux, new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/")).CreateChannel();
         }
 
         public T Channel
