@@ -146,7 +146,7 @@ namespace KNmBcembBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -171,7 +171,7 @@ namespace KNmBcembBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -196,7 +196,7 @@ namespace KNmBcembBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -221,7 +221,7 @@ namespace KNmBcembBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -245,7 +245,7 @@ namespace KNmBcembBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -315,11 +315,11 @@ namespace KNmBcembBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + g_MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + g_MensajeInactividad);
 
             }
             catch (Exception e)
@@ -340,11 +340,11 @@ namespace KNmBcembBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
 
             }
             catch (Exception e)
@@ -365,11 +365,11 @@ namespace KNmBcembBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
 
             }
             catch (Exception e)
@@ -393,11 +393,11 @@ namespace KNmBcembBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
                 
             }
             catch(Exception e)
@@ -420,11 +420,11 @@ namespace KNmBcembBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
 
             }
             catch (Exception e)
@@ -446,11 +446,11 @@ namespace KNmBcembBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + g_MensajeInactividad);
 
             }
             catch (Exception e)
@@ -498,7 +498,7 @@ namespace KNmBcembBD
         }
         #endregion
 
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";        
+        string g_MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";        
 
         private void InicializaServer()
         {
