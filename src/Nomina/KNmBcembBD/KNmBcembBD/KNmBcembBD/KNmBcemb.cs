@@ -292,22 +292,22 @@ namespace KNmBcembBD
         
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] dataInOut;
+            object[] dataIn;
             if (pDataIN is DBNull)
             {
-                dataInOut = new object[1];
-                dataInOut[0] = "";
+                dataIn = new object[1];
+                dataIn[0] = "";
             }
             else
             {
-                dataInOut = (object[])pDataIN;
+                dataIn = (object[])pDataIN;
             }
             try
             {
                 object[] aux;
-                int dataOut = com.Generic(dataInOut, out aux);
+                int resultado = com.Generic(dataIn, out aux);
                 pDataOUT = aux;
-                return dataOut;
+                return resultado;
             }
             catch (FaultException e)
             {
@@ -411,8 +411,7 @@ namespace KNmBcembBD
             try
             {
                 object[] dataIn = (object[])pDataIN;
-                int dataOut = com.GenerarRMT(dataIn);
-                return dataOut;
+                return com.GenerarRMT(dataIn);
             }
             catch (FaultException e)
             {
@@ -465,9 +464,9 @@ namespace KNmBcembBD
             {
                 object[] aux = (object[])pDataIN;
                 object[] aux2;
-                int dataout = com.EjecutarSQL(aux, out aux2, out pStError);
+                int resultado = com.EjecutarSQL(aux, out aux2, out pStError);
                 pDataOUT = aux2;
-                return dataout;                
+                return resultado;                
             }
             catch (FaultException e)
             {
@@ -478,18 +477,18 @@ namespace KNmBcembBD
                 InicializaServer();
                 object[] aux = (object[])pDataIN;
                 object[] aux2;
-                int dataout = com.EjecutarSQL(aux, out aux2, out pStError);
+                int resultado = com.EjecutarSQL(aux, out aux2, out pStError);
                 pDataOUT = aux2;
-                return dataout;    
+                return resultado;    
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 object[] aux = (object[])pDataIN;
                 object[] aux2;
-                int dataout = com.EjecutarSQL(aux, out aux2, out pStError);
+                int resultado = com.EjecutarSQL(aux, out aux2, out pStError);
                 pDataOUT = aux2;
-                return dataout;    
+                return resultado;    
             }
             catch (Exception e)
             {
