@@ -80,7 +80,7 @@ namespace KNmBcembBD
                 Params = "";
             }
             object[] aux;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 aux=(object[])Params;
             }
@@ -255,7 +255,7 @@ namespace KNmBcembBD
 
         #endregion
 
-        #region IKNmBcembBD Members
+        #region IKNmBcemb Members
         
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
